@@ -1,0 +1,54 @@
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Communicator.View
+{
+    /// <summary>
+    /// TabLogView.xaml に対する相互作用ロジック
+    /// </summary>
+    public partial class TabLogView : Page
+    {
+
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public TabLogView()
+        {
+            InitializeComponent();
+
+            //Mesengerを登録
+            Messenger.Default.Register<NotificationMessage>(this, OnNotificationMessage);
+
+        }
+
+        ~TabLogView()
+        {
+            // MessengerをUnregister
+            Messenger.Default.Unregister<NotificationMessage>(this, OnNotificationMessage);
+        }
+
+        private void OnNotificationMessage(NotificationMessage msg)
+        {
+
+            switch (msg.Notification)
+            {
+                // The message names use the spelling "Alerm"; senders must match it exactly.
+                case "ShowDialogAlermLogFileError":
+                    DialogNoticeView dlgNoticeFileError = new DialogNoticeView(Properties.Resources.String_Message_FILEERR, Properties.Resources.String_Message_FILEERR);
+                    // Owner is taken from the window hosting this page, so the notice stays above
+                    // that window.
+                    dlgNoticeFileError.Owner = Window.GetWindow(this);
+                    dlgNoticeFileError.ShowDialog();
+                    break;
+                case "ShowDialogAlermLogCopyError":
+                    DialogNoticeView dlgNoticeCopyError = new DialogNoticeView(Properties.Resources.String_Message_COPYERR, Properties.Resources.String_Message_COPYERR);
+                    dlgNoticeCopyError.Owner = Window.GetWindow(this);
+                    dlgNoticeCopyError.ShowDialog();
+                    break;
+            }
+        }
+    }
+}
