@@ -7,6 +7,7 @@ namespace Communicator.Model
     {
         DISCONNECTED, CONNECTING, CONNECTED, BUSY, 
         ACK, NACK, FMT_ERROR, CRC_ERROR, TIME_OUT, IO_ERROR,
-        RUNNING, STOP, COMPLETE
+        RUNNING, STOP, COMPLETE,
+        NONE, FRAM_ERROR, OVER_RUN, PARITY_ERROR
     }
 }

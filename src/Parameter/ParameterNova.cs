@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Threading.Tasks;
+using Io = Communicator.Model.Io;
 
 namespace Communicator.Parameter
 {

@@ -132,11 +132,11 @@ namespace Communicator.Parameter
                     }
                 }
             }
-            public SScale16Fmt( double scale, double? coefA=null, double coefB=0)
+            public SScale16Fmt( double scale, double? rated=null, double coefB=0)
             {
                 _scale = scale;
                 // The Q number is fixed at 0 here, so only coefA/scale and coefB apply.
-                _qData = new QData((ushort)0, coefA, coefB );
+                _qData = new QData((ushort)0, rated, coefB );
             }
             private void UpdateValue()
             {

@@ -6,6 +6,7 @@ using GalaSoft.MvvmLight.Messaging;
 
 using Communicator.Model;
 using Communicator.Parameter;
+using Io = Communicator.Model.Io;
 
 namespace Communicator.ViewModel
 {

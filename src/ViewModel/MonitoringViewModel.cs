@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Communicator.Model;
 using Communicator.Parameter;
-using Communicator.Parameter.Value;
+using static Communicator.Parameter.Value;
 using Communicator.Properties;
 using GalaSoft.MvvmLight.Command;
 using static Communicator.Parameter.ParameterNova;
@@ -532,11 +532,11 @@ namespace Communicator.ViewModel
             // unread register keeps its current text.
             if (res2.St.RgstValid)
             {
-                StatusRgstText = res2.St.ToRgstString(hex, STATUSTEXT);
+                StatusRgstText = res2.St.ToRgstString(hex, ERRTEXT);
             }
             if (res2.Warning.RgstValid)
             {
-                WarningRgstText = res2.Warning.ToRgstString(hex, WARNINGTEXT);
+                WarningRgstText = res2.Warning.ToRgstString(hex, ERRTEXT);
             }
         }
         private async Task<Status> OnPeriod(object sender)

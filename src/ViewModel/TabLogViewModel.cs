@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Communicator.Parameter;
-using Communicator.Parameter.Value;
+using static Communicator.Parameter.Value;
 using Communicator.Util;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

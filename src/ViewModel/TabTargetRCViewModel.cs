@@ -1,7 +1,7 @@
 using Communicator.Model;
 using Communicator.Model.Message.Pdu;
 using Communicator.Parameter;
-using Communicator.Parameter.Value;
+using static Communicator.Parameter.Value;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Media;

@@ -1,7 +1,7 @@
 using System;
 using GalaSoft.MvvmLight;
 using Communicator.Model;
-using Communicator.Parameter.Value;
+using static Communicator.Parameter.Value;
 using Communicator.Parameter;
 using System.Windows.Media;
 
@@ -42,7 +42,7 @@ namespace Communicator.ViewModel
             public bool Enable { get; set; }
             public string RgstText = "";
             public string ValueText = "";
-            public UiText(string[] propertyNames = null)
+            public UiText(params string[] propertyNames)
             {
                 if (propertyNames != null)
                 {
@@ -62,7 +62,7 @@ namespace Communicator.ViewModel
             /// -1 means no valid selection, and is what a failed read sets.
             /// </summary>
             public int Index = -1;
-            public UiIndex(string[] propertyNames = null)
+            public UiIndex(params string[] propertyNames)
             {
                 if (propertyNames != null)
                 {

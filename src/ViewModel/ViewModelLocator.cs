@@ -3,7 +3,7 @@ using System.Reflection;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Communicator.ViewModel
 {

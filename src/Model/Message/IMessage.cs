@@ -4,7 +4,7 @@ namespace Communicator.Model.Message
     /// One request/response exchange with a single slave; SendAdu carries the full frame, header
     /// included, not just the PDU.
     /// </summary>
-    public interface IMessage
+    public interface IMessage : IBuildable
     {
         Status Status { get; }
 

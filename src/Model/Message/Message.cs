@@ -11,6 +11,8 @@ namespace Communicator.Model.Message
     /// </summary>
     public abstract class Message : IMessage,IBuildable,IDisposable
     {
+        public const int MBAP_LENGTH=Constants.AduTcp.HEADER_LENGTH;
+        public const int RTU_CRC_LENGTH=Constants.AduRtu.CRC_LENGTH;
         public Status Status { get; private set; }
         public byte SlaveAddr { get; protected set; }
         public IRequest Request { get { return _req; } }
