@@ -1,8 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using Communicator.Model;
 using Communicator.Util;
+using Communicator.ViewModel;
 using Xunit;
 
 namespace Communicator.Tests
@@ -37,6 +39,17 @@ namespace Communicator.Tests
             var csv = new Csv();
             Assert.Equal(Status.NACK, csv.Load(path, new StopAt()).Result);
             Assert.Equal(2, csv.LastLineIndex);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void LogExportAppendsOneLinePerItem()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "old" + Environment.NewLine);
+
+            Assert.True(ViewModelUtil.WriteFile(path, 2, i => "row " + i).Result);
+            Assert.Equal(new[] { "old", "row 0", "row 1" }, File.ReadAllLines(path));
             File.Delete(path);
         }
     }
