@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Communicator.Model.Io;
 using Communicator.Model.Message;
+using Communicator.Model.Message.Pdu;
+using Communicator.Parameter;
 
 namespace Communicator.Tests
 {
@@ -31,6 +33,17 @@ namespace Communicator.Tests
             where TReq : IRequest where TRes : IResponse
         {
             return Exchange(io, new MessageRtuPdu(slave, pdu.Request, pdu.Response));
+        }
+
+        /// <summary>
+        /// Sets registers of the virtual device with one multiple-register write.
+        /// </summary>
+        public static Model.Status Preload(IIo io, ushort adr, params ushort[] data)
+        {
+            var reg = new Reg(adr, (ushort)data.Length);
+            var req = new ReqPresetMultiReg(reg);
+            data.CopyTo(req.Data, 0);
+            return Exchange(io, new MessageRtuPdu(1, req, new ResPresetMultiReg(reg)));
         }
     }
 }
