@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using Communicator.Model;
 using Communicator.Util;
 using Communicator.ViewModel;
@@ -31,24 +32,24 @@ namespace Communicator.Tests
         }
 
         [Fact]
-        public void CsvLoadStopsAtTheFirstLineNotAcked()
+        public async Task CsvLoadStopsAtTheFirstLineNotAcked()
         {
             string path = Path.GetTempFileName();
             File.WriteAllLines(path, new[] { "a,1", "b,2", "stop,3", "c,4" });
 
             var csv = new Csv();
-            Assert.Equal(Status.NACK, csv.Load(path, new StopAt()).Result);
+            Assert.Equal(Status.NACK, await csv.Load(path, new StopAt()));
             Assert.Equal(2, csv.LastLineIndex);
             File.Delete(path);
         }
 
         [Fact]
-        public void LogExportAppendsOneLinePerItem()
+        public async Task LogExportAppendsOneLinePerItem()
         {
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "old" + Environment.NewLine);
 
-            Assert.True(ViewModelUtil.WriteFile(path, 2, i => "row " + i).Result);
+            Assert.True(await ViewModelUtil.WriteFile(path, 2, i => "row " + i));
             Assert.Equal(new[] { "old", "row 0", "row 1" }, File.ReadAllLines(path));
             File.Delete(path);
         }
