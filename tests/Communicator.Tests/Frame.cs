@@ -29,10 +29,10 @@ namespace Communicator.Tests
             return message.Parse(reply, (ushort)reply.Length);
         }
 
-        public static Model.Status Rtu<TReq, TRes>(IIo io, Pdu<TReq, TRes> pdu, byte slave = 1)
+        public static Model.Status Rtu<TReq, TRes>(IIo io, Pdu<TReq, TRes> pdu)
             where TReq : IRequest where TRes : IResponse
         {
-            return Exchange(io, new MessageRtuPdu(slave, pdu.Request, pdu.Response));
+            return Exchange(io, new MessageRtuPdu(1, pdu.Request, pdu.Response));
         }
 
         /// <summary>
