@@ -135,7 +135,7 @@ namespace Communicator.Parameter
             public SScale16Fmt( double scale, double? rated=null, double coefB=0)
             {
                 _scale = scale;
-                // The Q number is fixed at 0 here, so only coefA/scale and coefB apply.
+                // The Q number is fixed at 0 here, so only rated/scale and coefB apply.
                 _qData = new QData((ushort)0, rated, coefB );
             }
             private void UpdateValue()

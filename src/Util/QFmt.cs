@@ -89,9 +89,9 @@ namespace Communicator.Util
         {
             // Inverse of the read formula: value 2.5, qNum 14, coefA 2.5, coefB 0 gives 16384. A
             // coefA of 0 yields infinity or NaN, and both fail the range test.
-            double buf = (value - coefB) * Math.Pow(2, qNum) / coefA;
-            // The range test runs before the cast, so out-of-range input throws instead of
-            // wrapping. The cast truncates toward zero, so 1.9 stores as 1.
+            double buf = Math.Round((value - coefB) * Math.Pow(2, qNum) / coefA);
+            // The value is rounded to the nearest register, so 1.9 stores as 2. The range test
+            // runs before the cast, so out-of-range input throws instead of wrapping.
             if (INT16_MIN <= buf && buf <= INT16_MAX)
             {
                 return (Int16)buf;
@@ -101,7 +101,7 @@ namespace Communicator.Util
 
         public static UInt16 CalValueToQuint16(double value, UInt16 qNum, double coefA, double coefB)
         {
-            double buf = (value - coefB) * Math.Pow(2, qNum) / coefA;
+            double buf = Math.Round((value - coefB) * Math.Pow(2, qNum) / coefA);
             if (UINT16_MIN <= buf && buf <= UINT16_MAX)
             {
                 return (UInt16)buf;
@@ -111,7 +111,7 @@ namespace Communicator.Util
 
         public static Int32 CalValueToQint32(double value, int qNum, double coefA, double coefB)
         {
-            double buf = (value - coefB) * Math.Pow(2, qNum) / coefA;
+            double buf = Math.Round((value - coefB) * Math.Pow(2, qNum) / coefA);
             if (INT32_MIN <= buf && buf <= INT32_MAX)
             {
                 return (Int32)buf;
@@ -121,7 +121,7 @@ namespace Communicator.Util
 
         public static UInt32 CalValueToQuint32(double value, int qNum, double coefA, double coefB)
         {
-            double buf = (value - coefB) * Math.Pow(2, qNum) / coefA;
+            double buf = Math.Round((value - coefB) * Math.Pow(2, qNum) / coefA);
             if (UINT32_MIN <= buf && buf <= UINT32_MAX)
             {
                 return (UInt32)buf;

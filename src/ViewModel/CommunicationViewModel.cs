@@ -234,6 +234,7 @@ namespace Communicator.ViewModel
 
 			ConnectCommand = new RelayCommand(async () =>
 			{
+				_param.SetBusy();
 				Status stat = await _com.Connect(ComPortSelectedValue);
 
 				_param.Status = stat;

@@ -94,7 +94,7 @@ namespace Communicator.ViewModel
             {
                 _scratchPad1Text = value;
                 // Every change to the text re-encodes it straight into the write request's data,
-                // so the write command sends whatever was encoded last.
+                // so the write command sends whatever was encoded, or read, last.
                 _scratchPad1Valid = UpdateScratchRgst(ScratchPad1RgstText, _param.ScratchPad1_W.Request.Data, _scratchPad1Text);
                 RaisePropertyChanged("ScratchPad1Text");
                 RaisePropertyChanged("ScratchPad1RgstText");
@@ -466,6 +466,7 @@ namespace Communicator.ViewModel
                 for (int i = 0; i < (int)Reg.SCRATCH_PAD1.Num; i++)
                 {
                     ScratchPad1RgstText[i] = inp[i].ToHexString();
+                    _param.ScratchPad1_W.Request.Data[i] = inp[i];
                     SetChar(ref endText, ref _scratchPad1Text, inp[i].h());
                     SetChar(ref endText, ref _scratchPad1Text, inp[i].l());
                 }
@@ -526,6 +527,7 @@ namespace Communicator.ViewModel
                 for (int i = 0; i < (int)Reg.SCRATCH_PAD2.Num; i++)
                 {
                     ScratchPad2RgstText[i] = inp[i].ToHexString();
+                    _param.ScratchPad2_W.Request.Data[i] = inp[i];
                     SetChar(ref endText, ref _scratchPad2Text, inp[i].h());
                     SetChar(ref endText, ref _scratchPad2Text, inp[i].l());
                 }

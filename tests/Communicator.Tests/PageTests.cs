@@ -63,13 +63,14 @@ namespace Communicator.Tests
             Assert.False(target.SetValueString("24"));
 
             ReadRating();
-            Assert.True(target.SetValueString("24"));
+            Assert.True(target.SetValueString("2.28"));
+            Assert.Equal(190, target.Rgst);
             Assert.Equal(Status.ACK, Frame.Rtu(_io, _param.ComTargetCv_W));
             target.Clear();
 
             Assert.Equal(Status.ACK, Frame.Rtu(_io, _param.ComTargetCv_R));
             target.Rgst = _param.ComTargetCv_R.Response.Data[0];
-            Assert.Equal(24.0, target.Value, 9);
+            Assert.Equal(2.28, target.Value, 9);
         }
 
         [Fact]
