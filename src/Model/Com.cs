@@ -75,12 +75,15 @@ namespace Communicator.Model
         }
         protected virtual void Dispose(bool disposing)
         {
-            // Runs the same work from the finalizer; SaveSetting there writes into DefaultValue,
-            // which may not be saved again afterwards.
+            // The settings and the transport are managed objects, so only an explicit Dispose
+            // touches them; the finalizer leaves them to their own finalizers.
             if (!_disposed)
             {
-                SaveSetting();
-                _modbus.Dispose();
+                if (disposing)
+                {
+                    SaveSetting();
+                    _modbus.Dispose();
+                }
                 _this = null;
             }
             _disposed = true;
@@ -156,25 +159,22 @@ namespace Communicator.Model
                 Type = type;
                 switch (type)
                 {
-                    // Unknown types fall back to serial RTU.
+                    // ORG and unknown types fall back to serial RTU, as Connect configures them,
+                    // and ORG_VIRTUAL to its virtual counterpart.
                     case ComType.RTU:
+                    case ComType.ORG:
                     default:
                         _modbus = new ModbusRtu(new Io.IoSerial());
                         break;
                     case ComType.TCP:
                         _modbus = new ModbusTcp(new Io.IoTcp());
                         break;
-                    // ORG and ORG_VIRTUAL create no transport, so after disposing the old one
-                    // _modbus still refers to the disposed instance.
-                    case ComType.ORG:
-                        break;
                     case ComType.RTU_VIRTUAL:
+                    case ComType.ORG_VIRTUAL:
                         _modbus = new ModbusRtu(new Io.IoVirtualRtu());
                         break;
                     case ComType.TCP_VIRTUAL:
                         _modbus = new ModbusTcp(new Io.IoVirtualTcp());
-                        break;
-                    case ComType.ORG_VIRTUAL:
                         break;
                 }
             }
@@ -222,6 +222,7 @@ namespace Communicator.Model
                 // Virtual transports take no link settings, and their address is not stored.
                 case ComType.RTU_VIRTUAL:
                 case ComType.TCP_VIRTUAL:
+                case ComType.ORG_VIRTUAL:
                     break;
             }
 

@@ -57,6 +57,7 @@ namespace Communicator.Model
         private readonly string _key;
         private string _str;
         private int? _int;
+        private bool _loaded;
 
         /// <summary>
         /// Exactly one of _int or _str is set; Save uses that to choose SetStr or SetInt.
@@ -80,11 +81,13 @@ namespace Communicator.Model
         {
             get
             {
-                if(_section!=null)
+                if(_section!=null && !_loaded)
                 {
-                    // The current value is passed as the fallback, so a missing key keeps the
-                    // default or the last set value, and what the file returns is cached back.
+                    // The file is read once, before any value is set: the current value is passed
+                    // as the fallback, so a missing key keeps the default, and what the file
+                    // returns is cached back. After that a set value is not read over.
                     _int=IniFile.GetSharedInstance().GetInt(_section,_key,(int)_int);
+                    _loaded=true;
                 }
                 // Throws if the entry was built with a string value, because _int is then null.
                 return (int)_int;
@@ -92,6 +95,7 @@ namespace Communicator.Model
             set
             {
                 _int=value;
+                _loaded=true;
             }
         }
 
@@ -99,9 +103,10 @@ namespace Communicator.Model
         {
             get
             {
-                if(_section!=null)
+                if(_section!=null && !_loaded)
                 {
                     _int=IniFile.GetSharedInstance().GetInt(_section,_key,(int)_int);
+                    _loaded=true;
                 }
                 // Any non-zero stored number counts as true.
                 return _int!=0;
@@ -109,6 +114,7 @@ namespace Communicator.Model
             set
             {
                 _int=value ? 1 : 0;
+                _loaded=true;
             }
         }
 
@@ -116,15 +122,17 @@ namespace Communicator.Model
         {
             get
             {
-                if(_section!=null)
+                if(_section!=null && !_loaded)
                 {
                     _str=IniFile.GetSharedInstance().GetStr(_section,_key,_str);
+                    _loaded=true;
                 }
                 return _str;
             }
             set
             {
                 _str=value;
+                _loaded=true;
             }
         }
 

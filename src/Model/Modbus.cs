@@ -369,11 +369,17 @@ namespace Communicator.Model
         private void InvokeMessage(IMessage message)
         {
             // Observers run on the UI thread synchronously at Send priority, so the worker blocks
-            // until the handlers return. Without an Application the notification is dropped.
+            // until the handlers return. Without an Application the notification is dropped. A
+            // handler's exception stays here, so it cannot end the worker thread that called.
             Application.Current?.Dispatcher?.Invoke(DispatcherPriority.Send,new DispatcherOperationCallback(
                                    arg=>
                                    {
-                                       this._messageChanged?.Invoke(this,message);
+                                       try
+                                       {
+                                           this._messageChanged?.Invoke(this,message);
+                                       }catch
+                                       {
+                                       }
                                        return null;
                                    }),null);
         }

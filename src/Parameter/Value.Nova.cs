@@ -26,10 +26,10 @@ namespace Communicator.Parameter
                 {
                     try
                     {
-                        // 3.25 gives a high part of 3 << 16 and a low part of 25. Float error can
-                        // truncate a low part of 25 to 24.
+                        // 3.25 gives a high part of 3 << 16 and a low part of 25. The low part is
+                        // rounded, so float error cannot turn 25 into 24.
                         uint high = (uint)value << 16;
-                        uint low = (uint)(value * 100 % 100);
+                        uint low = (uint)Math.Round(value * 100 % 100);
                         _rgst = high | low;
                         _value = value;
                     }
@@ -105,7 +105,7 @@ namespace Communicator.Parameter
             /// <summary>
             /// An unset scale reads as 1.0. The scale divides coefA in both directions.
             /// </summary>
-            public double Scale{ get{return _scale ?? 1.0;} set{ _scale = value;}}
+            public double Scale{ get{return _scale ?? 1.0;} set{ _scale = value; this.UpdateValue();}}
             public override ushort Rgst
             {
                 get{ return _rgst ?? 0;}
@@ -185,11 +185,11 @@ namespace Communicator.Parameter
                     if( value != 0 )
                     {
                         double tal_volt = (30000000 / value); // 内部演算値
-                        // Example: 30000 rpm gives a stored value of 1000. Results outside the
-                        // Int16 range clear the value.
+                        // Example: 30000 rpm gives a stored value of 1000, and -30000 rpm the bits
+                        // of -1000. Results outside the Int16 range clear the value.
                         if( QFmt.INT16_MIN <= tal_volt && tal_volt <= QFmt.INT16_MAX )
                         {
-                            _rgst = (UInt16)tal_volt;
+                            _rgst = (UInt16)(Int16)tal_volt;
                             _value = value;
                         }
                         else

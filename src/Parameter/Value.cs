@@ -1131,16 +1131,20 @@ namespace Communicator.Parameter
                 }
                 set
                 {
-                    try
+                    // As in the 16-bit forms, incomplete coefficients write nothing.
+                    if(_qData.CoefValid)
                     {
-                        // The Int32 result is kept as its bit pattern, and a throw clears both
-                        // halves.
-                        _rgst = (UInt32)QFmt.CalValueToQint32(value, _qData.Qnum, _qData.CoefA, _qData.CoefB);
-                        _value = value;
-                    }
-                    catch
-                    {
-                        Clear();
+                        try
+                        {
+                            // The Int32 result is kept as its bit pattern, and a throw clears both
+                            // halves.
+                            _rgst = (UInt32)QFmt.CalValueToQint32(value, _qData.Qnum, _qData.CoefA, _qData.CoefB);
+                            _value = value;
+                        }
+                        catch
+                        {
+                            Clear();
+                        }
                     }
                 }
             }
@@ -1257,14 +1261,17 @@ namespace Communicator.Parameter
                 }
                 set
                 {
-                    try
+                    if(_qData.CoefValid)
                     {
-                        _rgst = QFmt.CalValueToQuint32(value, _qData.Qnum, _qData.CoefA, _qData.CoefB);
-                        _value = value;
-                    }
-                    catch
-                    {
-                        Clear();
+                        try
+                        {
+                            _rgst = QFmt.CalValueToQuint32(value, _qData.Qnum, _qData.CoefA, _qData.CoefB);
+                            _value = value;
+                        }
+                        catch
+                        {
+                            Clear();
+                        }
                     }
                 }
             }

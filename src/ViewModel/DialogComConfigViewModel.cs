@@ -75,7 +75,7 @@ namespace Communicator.ViewModel
             // Reloads the dialog from the current port settings whenever the enable state changes.
             _param.AddEnableObserver(OnEnableChanged);
 
-            // SetViewData writes the backing fields directly and raises no change notifications.
+            // SetViewData goes through the properties, so the view follows every reload.
             SetViewData();
             CloseCommand = new RelayCommand(() =>
             {
@@ -88,14 +88,14 @@ namespace Communicator.ViewModel
             {
                 try
                 {
-                    // The timeout is set first, so a failure on a later line leaves the new
-                    // timeout applied together with the old serial settings.
+                    // Parity and stop bits come from the same table row, so one parity index
+                    // selects both. The row and the timeout are read before anything is set, so a
+                    // bad index or timeout text leaves every setting as it was.
+                    var config = Parameter.ParameterNova.ConfigTable[_paritySelectedIndex];
                     _com.Timeout = int.Parse(_timeoutText);
                     _com.ConfigSerial.Baudrate = GetIndexToBaudrate(_baudRateSelectedIndex);
-                    // Parity and stop bits come from the same table row, so one parity index
-                    // selects both.
-                    _com.ConfigSerial.Parity = Parameter.ParameterNova.ConfigTable[_paritySelectedIndex].Parity;
-                    _com.ConfigSerial.StopBits = Parameter.ParameterNova.ConfigTable[_paritySelectedIndex].StopBits;
+                    _com.ConfigSerial.Parity = config.Parity;
+                    _com.ConfigSerial.StopBits = config.StopBits;
                     // The dialog closes only when every assignment above succeeds; any exception
                     // leaves it open.
                     Messenger.Default.Send(new NotificationMessage("ColseDialogComConfigView"));
@@ -123,9 +123,9 @@ namespace Communicator.ViewModel
 
         private void SetViewData()
         {
-            _baudRateSelectedIndex = GetBaudrateToIndex(_com.ConfigSerial.Baudrate);
-            _paritySelectedIndex = GetParityToIndex(_com.ConfigSerial.Parity);
-            _timeoutText = _com.Timeout.ToString();
+            BaudRateSelectedIndex = GetBaudrateToIndex(_com.ConfigSerial.Baudrate);
+            ParitySelectedIndex = GetParityToIndex(_com.ConfigSerial.Parity);
+            TimeoutText = _com.Timeout.ToString();
         }
 
         private Model.Io.Baudrate GetIndexToBaudrate(int index)

@@ -223,11 +223,12 @@ namespace Communicator.ViewModel
                 _param.RemoveRadixObserver(OnRadixChange);
                 _param.RemovePeriodEvent(OnPeriod);
                 // Only a started poll created the token source. The null check keeps Dispose from
-                // touching it when polling never ran.
+                // touching it when polling never ran. Cancel can end the loop at once, which clears
+                // _pollingTask.
                 if (_pollingTask != null)
                 {
                     _tokenSource.Cancel();
-                    _pollingTask.Dispose();
+                    _pollingTask?.Dispose();
                     _tokenSource.Dispose();
                 }
             }
@@ -435,8 +436,15 @@ namespace Communicator.ViewModel
                     await Task.Delay((int)_pollingCycle, token);
                 }
             }
+            catch (OperationCanceledException)
+            {
+            }
             catch
             {
+                // Any other failure of a periodic read ends polling as an error, as a failed
+                // status does.
+                status = Status.IO_ERROR;
+                PollingModeIsChecked = false;
             }
             // Clearing this is what lets the setter start a new poll and lets
             // Update_PollingModeChangeIsEnable turn reads back on.

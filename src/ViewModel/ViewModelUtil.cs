@@ -75,14 +75,15 @@ namespace Communicator.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    var sw = new StreamWriter(fileName, true, Encoding.GetEncoding("UTF-8"));
-                    for (int i = 0; i < count; i++)
+                    // If makeStr or a write throws, the writer is still closed; the caller gets
+                    // false.
+                    using (var sw = new StreamWriter(fileName, true, Encoding.GetEncoding("UTF-8")))
                     {
-                        sw.WriteLine(makeStr(i));
+                        for (int i = 0; i < count; i++)
+                        {
+                            sw.WriteLine(makeStr(i));
+                        }
                     }
-                    // If makeStr or a write throws, Close is skipped and the writer is left for
-                    // the finalizer; the caller still gets false.
-                    sw.Close();
                 });
                 return true;
             }
@@ -102,12 +103,13 @@ namespace Communicator.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    var sw = new StreamWriter(fileName, true, Encoding.GetEncoding("UTF-8"));
-                    foreach (var l in list)
+                    using (var sw = new StreamWriter(fileName, true, Encoding.GetEncoding("UTF-8")))
                     {
-                        sw.WriteLine(l);
+                        foreach (var l in list)
+                        {
+                            sw.WriteLine(l);
+                        }
                     }
-                    sw.Close();
                 });
                 return true;
             }

@@ -1,5 +1,7 @@
+using System.Threading.Tasks;
 using Communicator.Model;
 using Communicator.Model.Io;
+using Communicator.Model.Message;
 using Communicator.Parameter;
 using Communicator.Util;
 using Xunit;
@@ -22,6 +24,19 @@ namespace Communicator.Tests
 
             Assert.Equal(Status.ACK, Frame.Rtu(io, param.RcSource_R));
             Assert.Equal(new ushort[] { 2 }, param.RcSource_R.Response.Data);
+
+            io.Write(new MessageRtuPdu(1, param.RcSource_R.Request, param.RcSource_R.Response).SendAdu);
+            Assert.True(io.IsExist());
+        }
+
+        [Fact]
+        public async Task OrgVirtualConnectsOverItsOwnTransportAfterTcp()
+        {
+            var com = new Com();
+            com.ChangeType(ComType.TCP_VIRTUAL);
+            com.ChangeType(ComType.ORG_VIRTUAL);
+            Assert.Equal(Status.CONNECTED, await com.Connect(""));
+            await com.Disconnect();
         }
 
         [Fact]

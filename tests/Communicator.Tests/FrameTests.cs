@@ -61,6 +61,7 @@ namespace Communicator.Tests
 
             Assert.Equal(Status.BUSY, otherId.Parse(reply, (ushort)reply.Length));
             Assert.Equal(Status.ACK, read.Parse(reply, (ushort)reply.Length));
+            Assert.Equal(reply.Length - 6, reply.BigEndianWord(4));
             Assert.Equal(new ushort[] { 1 }, _param.RcSource_R.Response.Data);
         }
     }

@@ -42,11 +42,12 @@ namespace Communicator.Tests
         [Fact]
         public void SaveSettingWritesAChangedSectionedValue()
         {
+            IniFile.GetSharedInstance().SetInt("MODBUS", "TIMEOUT", 999);
             DefaultValue.MODBUS_TIMEOUT.Int = 1234;
+            Assert.Equal(1234, DefaultValue.MODBUS_TIMEOUT.Int);
             DefaultValue.SaveSetting();
 
             Assert.Equal(1234, IniFile.GetSharedInstance().GetInt("MODBUS", "TIMEOUT", 0));
-            Assert.Equal(1234, DefaultValue.MODBUS_TIMEOUT.Int);
         }
     }
 }

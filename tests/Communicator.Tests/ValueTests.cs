@@ -36,5 +36,18 @@ namespace Communicator.Tests
             Assert.Equal(-2, signed.Value);
             Assert.False(signed.SetRgstString("40000", false));
         }
+
+        [Fact]
+        public void Q32FormsWriteNothingWhileACoefficientIsUnset()
+        {
+            var signed = new Value.SQ32Fmt(null);
+            Assert.False(signed.SetValueString("5"));
+            Assert.False(signed.RgstValid);
+
+            var unsigned = new Value.UQ32Fmt(0) { Rgst = 7 };
+            unsigned.ClearCoefA();
+            unsigned.Value = 5;
+            Assert.Equal(7u, unsigned.Rgst);
+        }
     }
 }

@@ -47,10 +47,11 @@ namespace Communicator.Model.Io
 
         public override bool IsExist()
         {
+            // A reply still queued counts too, as ReadByte moves on to it.
             if (_current == null)
-                return false;
+                return !_queue.IsEmpty;
 
-            return _current.IsExist();
+            return _current.IsExist() || !_queue.IsEmpty;
         }
 
         public override bool IsConected()

@@ -10,16 +10,17 @@ namespace Communicator.Model.Io
 
         public override byte[] MakeResponse(byte[] rcvadu)
         {
-            // The PDU follows the seven header bytes. These are echoed from the request unchanged,
-            // and no checksum is appended.
+            // The PDU follows the seven header bytes. These are echoed from the request, but for
+            // the length field, which counts the unit byte and the reply PDU; no checksum is
+            // appended.
             _length = SetPduBuff( pduOffset: 7, rcvadu: rcvadu, sendadu: _buffer) + 7;
             _index = 0;
             _buffer[0] = rcvadu[0];
             _buffer[1] = rcvadu[1];
             _buffer[2] = rcvadu[2];
             _buffer[3] = rcvadu[3];
-            _buffer[4] = rcvadu[4];
-            _buffer[5] = rcvadu[5];
+            _buffer[4] = ((ushort)(_length - 6)).h();
+            _buffer[5] = ((ushort)(_length - 6)).l();
             _buffer[6] = rcvadu[6];
             return _buffer;
         }

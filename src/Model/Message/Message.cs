@@ -96,11 +96,15 @@ namespace Communicator.Model.Message
         public void SetStatus(Status status)
         {
             // Only the first final status counts; later calls, including a timer firing after a
-            // reply, are ignored.
-            if(this.Status==Communicator.Model.Status.BUSY && status!=Communicator.Model.Status.BUSY)
+            // reply, are ignored. The lock keeps the timer's thread and the receiver from both
+            // passing the check.
+            lock(this._statusEvent)
             {
-                this.Status=status;
-                this._statusEvent.Set();
+                if(this.Status==Communicator.Model.Status.BUSY && status!=Communicator.Model.Status.BUSY)
+                {
+                    this.Status=status;
+                    this._statusEvent.Set();
+                }
             }
         }
 

@@ -45,7 +45,7 @@ namespace Communicator.Model.Message.Constants
         [SendLength(1)]
         [RcvLength(8)]
         FETCH_EVENT_LOG = 0x0C,
-        [SendLength(5)]
+        [SendLength(1)]
         [RcvLength(1)]
         REPORT_SLV_ID = 0x11
     }
