@@ -487,7 +487,7 @@ namespace Communicator.Parameter
         public ParameterNova()
         {
             // Every response object is created with `this`. Response classes reach shared values
-            // through _that, so they must not outlive or be moved to another parameter object.
+            // through _parent, so they must not outlive or be moved to another parameter object.
             BasicInfo_R = new ReadInputReg<ResReadInputReg_BasicInfo>(this, Reg.BASIC_INFO);
             Status_R = new ReadInputReg<ResReadInputReg_Status>(this, Reg.STATUS);
             Warning_R = new ReadInputReg<ResReadInputReg_Warning>(this, Reg.WARNING);
@@ -622,19 +622,19 @@ namespace Communicator.Parameter
             // Every baud rate in Io.Baudrate is combined with every ConfigTable entry. The number
             // of progress calls is therefore the count of rates at or below 115200 times three,
             // when all of them succeed.
-            foreach (Io.Baudrate radix in Enum.GetValues(typeof(Io.Baudrate)))
+            foreach (Io.Baudrate baudrate in Enum.GetValues(typeof(Io.Baudrate)))
             {
 
                 // Assumes the enum values equal the bit rate. Rates above 115200 are skipped and
                 // leave status as it was after the previous rate.
-                if ((int)radix <= 115200)
+                if (baudrate <= Io.Baudrate.BAUDRATE_115200)
                 {
                     foreach (var pair in ConfigTable)
                     {
                         // The port is closed before it is reconfigured, because the new baud rate,
                         // parity and stop bits take effect on the next Connect.
                         await com.Disconnect();
-                        com.ConfigSerial.Baudrate = radix;
+                        com.ConfigSerial.Baudrate = baudrate;
                         com.ConfigSerial.Parity = pair.Parity;
                         com.ConfigSerial.StopBits = pair.StopBits;
 
@@ -775,9 +775,9 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_RatedInfo : ResReadInputReg<ParameterNova>, IRatedInfo
         {
-            public ValueNova.UNova32Fmt Voltage { get { return _that._rated.Voltage; } }
-            public ValueNova.UNova32Fmt Current { get { return _that._rated.Current; } }
-            public ValueNova.UNova32Fmt Wattage { get { return _that._rated.Wattage; } }
+            public ValueNova.UNova32Fmt Voltage { get { return _parent._rated.Voltage; } }
+            public ValueNova.UNova32Fmt Current { get { return _parent._rated.Current; } }
+            public ValueNova.UNova32Fmt Wattage { get { return _parent._rated.Wattage; } }
             public ResReadInputReg_RatedInfo(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -799,13 +799,13 @@ namespace Communicator.Parameter
                 }
                 // Called on failure too, so the dependent scales and observers follow the cleared
                 // ratings.
-                _that.UpdateRatedValue(this);
+                _parent.UpdateRatedValue(this);
                 return status;
             }
         }
         public class ResReadInputReg_RatedV : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.UNova32Fmt Voltage { get { return _that._rated.Voltage; } }
+            public ValueNova.UNova32Fmt Voltage { get { return _parent._rated.Voltage; } }
             public ResReadInputReg_RatedV(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -823,13 +823,13 @@ namespace Communicator.Parameter
                 }
                 // RatedInfo_R.Response is passed because it views the same _rated storage and so
                 // carries all three current ratings, not only the voltage just read.
-                _that.UpdateRatedValue(_that.RatedInfo_R.Response);
+                _parent.UpdateRatedValue(_parent.RatedInfo_R.Response);
                 return status;
             }
         }
         public class ResReadInputReg_RatedI : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.UNova32Fmt Current { get { return _that._rated.Current; } }
+            public ValueNova.UNova32Fmt Current { get { return _parent._rated.Current; } }
             public ResReadInputReg_RatedI(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -845,13 +845,13 @@ namespace Communicator.Parameter
                 }
                 // As with the voltage, the shared rated view is passed so the other two ratings
                 // are kept.
-                _that.UpdateRatedValue(_that.RatedInfo_R.Response);
+                _parent.UpdateRatedValue(_parent.RatedInfo_R.Response);
                 return status;
             }
         }
         public class ResReadInputReg_RatedW : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.UNova32Fmt Wattage { get { return _that._rated.Wattage; } }
+            public ValueNova.UNova32Fmt Wattage { get { return _parent._rated.Wattage; } }
             public ResReadInputReg_RatedW(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -867,7 +867,7 @@ namespace Communicator.Parameter
                 }
                 // As with the voltage, the shared rated view is passed so the other two ratings
                 // are kept.
-                _that.UpdateRatedValue(_that.RatedInfo_R.Response);
+                _parent.UpdateRatedValue(_parent.RatedInfo_R.Response);
                 return status;
             }
         }
@@ -1018,19 +1018,19 @@ namespace Communicator.Parameter
         public class ResReadInputReg_BasicInfo : ResReadInputReg<ParameterNova>
         {
             #region interface
-            public Value.Bit16Fmt St { get { return _that._st; } }
-            public Value.Bit16Fmt Warning { get { return _that._warning; } }
-            public ValueNova.SScale16Fmt Vo { get { return _that._vo; } }
-            public ValueNova.SScale16Fmt Io { get { return _that._io; } }
-            public ValueNova.SScale16Fmt TargetV { get { return _that._targetV; } }
-            public ValueNova.SScale16Fmt TargetI { get { return _that._targetI; } }
-            public ValueNova.SScale16Fmt Vaux { get { return _that._vaux; } }
-            public Value.SQ16Fmt Ta { get { return _that._ta; } }
-            public Value.UInt32Fmt OutputTime { get { return _that._outputTime; } }
-            public Value.UInt32Fmt ActiveTime { get { return _that._activeTime; } }
-            public Value.UInt16Fmt CapLifeTime { get { return _that._capLifeTime; } }
-            public Value.UInt16Fmt FanLifeTime { get { return _that._fanLifeTime; } }
-            public Value.UInt16Fmt DelayOcpsum { get { return _that._delayOcpsum; } }
+            public Value.Bit16Fmt St { get { return _parent._st; } }
+            public Value.Bit16Fmt Warning { get { return _parent._warning; } }
+            public ValueNova.SScale16Fmt Vo { get { return _parent._vo; } }
+            public ValueNova.SScale16Fmt Io { get { return _parent._io; } }
+            public ValueNova.SScale16Fmt TargetV { get { return _parent._targetV; } }
+            public ValueNova.SScale16Fmt TargetI { get { return _parent._targetI; } }
+            public ValueNova.SScale16Fmt Vaux { get { return _parent._vaux; } }
+            public Value.SQ16Fmt Ta { get { return _parent._ta; } }
+            public Value.UInt32Fmt OutputTime { get { return _parent._outputTime; } }
+            public Value.UInt32Fmt ActiveTime { get { return _parent._activeTime; } }
+            public Value.UInt16Fmt CapLifeTime { get { return _parent._capLifeTime; } }
+            public Value.UInt16Fmt FanLifeTime { get { return _parent._fanLifeTime; } }
+            public Value.UInt16Fmt DelayOcpsum { get { return _parent._delayOcpsum; } }
             public ResReadInputReg_BasicInfo(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             #endregion
@@ -1113,7 +1113,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Status : ResReadInputReg<ParameterNova>
         {
-			public Value.Bit16Fmt St { get { return _that._st; } }
+			public Value.Bit16Fmt St { get { return _parent._st; } }
 			public ResReadInputReg_Status(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1136,7 +1136,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Warning : ResReadInputReg<ParameterNova>
         {
-			public Value.Bit16Fmt Warning { get { return _that._warning; } }
+			public Value.Bit16Fmt Warning { get { return _parent._warning; } }
 			public ResReadInputReg_Warning(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1159,7 +1159,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Vo : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.SScale16Fmt Vo { get { return _that._vo; } }
+            public ValueNova.SScale16Fmt Vo { get { return _parent._vo; } }
             public ResReadInputReg_Vo(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1182,7 +1182,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Io : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.SScale16Fmt Io { get { return _that._io; } }
+            public ValueNova.SScale16Fmt Io { get { return _parent._io; } }
             public ResReadInputReg_Io(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1205,7 +1205,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Ta : ResReadInputReg<ParameterNova>
         {
-            public Value.SQ16Fmt Ta { get { return _that._ta; } }
+            public Value.SQ16Fmt Ta { get { return _parent._ta; } }
             public ResReadInputReg_Ta(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1228,7 +1228,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_OutputTime : ResReadInputReg<ParameterNova>
         {
-            public Value.UInt32Fmt OutputTime { get { return _that._outputTime; } }
+            public Value.UInt32Fmt OutputTime { get { return _parent._outputTime; } }
             public ResReadInputReg_OutputTime(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1251,7 +1251,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_ActiveTime : ResReadInputReg<ParameterNova>
         {
-            public Value.UInt32Fmt ActiveTime { get { return _that._activeTime; } }
+            public Value.UInt32Fmt ActiveTime { get { return _parent._activeTime; } }
             public ResReadInputReg_ActiveTime(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1274,7 +1274,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_TargetV : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.SScale16Fmt TargetV { get { return _that._targetV; } }
+            public ValueNova.SScale16Fmt TargetV { get { return _parent._targetV; } }
             public ResReadInputReg_TargetV(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1297,7 +1297,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_TargetI : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.SScale16Fmt TargetI { get { return _that._targetI; } }
+            public ValueNova.SScale16Fmt TargetI { get { return _parent._targetI; } }
             public ResReadInputReg_TargetI(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1321,7 +1321,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_CapLifeTime : ResReadInputReg<ParameterNova>
         {
-            public Value.UInt16Fmt CapLifeTime { get { return _that._capLifeTime; } }
+            public Value.UInt16Fmt CapLifeTime { get { return _parent._capLifeTime; } }
             public ResReadInputReg_CapLifeTime(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1344,7 +1344,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_FanLifeTime : ResReadInputReg<ParameterNova>
         {
-            public Value.UInt16Fmt FanLifeTime { get { return _that._fanLifeTime; } }
+            public Value.UInt16Fmt FanLifeTime { get { return _parent._fanLifeTime; } }
             public ResReadInputReg_FanLifeTime(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1367,7 +1367,7 @@ namespace Communicator.Parameter
         /// </summary>
         public class ResReadInputReg_Vaux : ResReadInputReg<ParameterNova>
         {
-            public ValueNova.SScale16Fmt Vaux { get { return _that._vaux; } }
+            public ValueNova.SScale16Fmt Vaux { get { return _parent._vaux; } }
             public ResReadInputReg_Vaux(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)
@@ -1387,7 +1387,7 @@ namespace Communicator.Parameter
         }
         public class ResReadInputReg_DelayOcpsum : ResReadInputReg<ParameterNova>
         {
-            public Value.UInt16Fmt DelayOcpsum { get { return _that._delayOcpsum; } }
+            public Value.UInt16Fmt DelayOcpsum { get { return _parent._delayOcpsum; } }
             public ResReadInputReg_DelayOcpsum(ParameterNova parent, Reg reg)
                : base(parent, reg) { }
             public override Status Parse(int pduOffset, byte[] adu)

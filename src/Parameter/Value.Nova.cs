@@ -44,13 +44,13 @@ namespace Communicator.Parameter
         // UnsignedQ16フォーマット
         public class URated16Fmt : UQ16Fmt
         {
-            public URated16Fmt( ushort? qNum, double? codeA=null, double? coefB=0 ) : base(qNum,codeA,coefB) {}
+            public URated16Fmt( ushort? qNum, double? coefA=null, double? coefB=0 ) : base(qNum,coefA,coefB) {}
         }
 
         // SignedQ16フォーマット
         public class SRated16Fmt : SQ16Fmt
         {
-            public SRated16Fmt( ushort? qNum, double? codeA=null, double? coefB=0 ) : base(qNum,codeA,coefB){}
+            public SRated16Fmt( ushort? qNum, double? coefA=null, double? coefB=0 ) : base(qNum,coefA,coefB){}
         }
 
         // SignedQ32フォーマット
@@ -168,8 +168,8 @@ namespace Communicator.Parameter
                         // The register bits are read as signed, so the rpm sign follows the
                         // register. Register 1000 gives 30000 rpm, and 0xFC18 (-1000) gives -30000
                         // rpm.
-                        Int16 s_rpm = (Int16)_rgst.Value;
-                        _value = (30000000.0 / s_rpm); // rpm
+                        Int16 signedRgst = (Int16)_rgst.Value;
+                        _value = (30000000.0 / signedRgst); // rpm
                     }
                     else
                     {
@@ -184,12 +184,12 @@ namespace Communicator.Parameter
                 {
                     if( value != 0 )
                     {
-                        double tal_volt = (30000000 / value); // 内部演算値
+                        double signedRgst = (30000000 / value); // 内部演算値
                         // Example: 30000 rpm gives a stored value of 1000, and -30000 rpm the bits
                         // of -1000. Results outside the Int16 range clear the value.
-                        if( QFmt.INT16_MIN <= tal_volt && tal_volt <= QFmt.INT16_MAX )
+                        if( QFmt.INT16_MIN <= signedRgst && signedRgst <= QFmt.INT16_MAX )
                         {
-                            _rgst = (UInt16)(Int16)tal_volt;
+                            _rgst = (UInt16)(Int16)signedRgst;
                             _value = value;
                         }
                         else

@@ -809,9 +809,9 @@ namespace Communicator.Parameter
             /// qNum has no default, so an instance built with null derives no value until Qnum is
             /// set. Passing null for a coefficient likewise leaves CoefValid false.
             /// </summary>
-            public SQ16Fmt(Nullable<UInt16> qNum, Nullable<Double> codeA = 1.0, Nullable<Double> coefB = 0.0)
+            public SQ16Fmt(Nullable<UInt16> qNum, Nullable<Double> coefA = 1.0, Nullable<Double> coefB = 0.0)
             {
-                _qData = new QData(qNum, codeA, coefB);
+                _qData = new QData(qNum, coefA, coefB);
             }
             public void ClearCoefA()
             {
@@ -950,9 +950,9 @@ namespace Communicator.Parameter
                 }
             }
 
-            public UQ16Fmt(Nullable<UInt16> qNum, Nullable<Double> codeA = 1.0, Nullable<Double> coefB = 0.0)
+            public UQ16Fmt(Nullable<UInt16> qNum, Nullable<Double> coefA = 1.0, Nullable<Double> coefB = 0.0)
             {
-                _qData = new QData(qNum, codeA, coefB);
+                _qData = new QData(qNum, coefA, coefB);
             }
 
             public void ClearCoefA()

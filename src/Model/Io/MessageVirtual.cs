@@ -67,19 +67,19 @@ namespace Communicator.Model.Io
             unchecked
             {
                 Reg head;
-                byte num1, imgBuf, shiftNum;
+                byte byteNum, imgBuf, shiftNum;
 
                 switch (fc)
                 {
                     case FunctionCode.READ_COIL_STS:
                         head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
                         // The byte count rounds up to whole bytes: 10 coils gives 1 + 1 = 2 bytes.
-                        num1 = (byte)((head.Num / 8) + (((head.Num % 8) == 0) ? 0 : 1));
+                        byteNum = (byte)((head.Num / 8) + (((head.Num % 8) == 0) ? 0 : 1));
                         calcLength = new ResReadCoilSts(head).ExpPduLength;
-                        sendadu[pduOffset + 1] = num1;
+                        sendadu[pduOffset + 1] = byteNum;
                         imgBuf = 0;
                         shiftNum = 0;
-                        int offseti = 0;
+                        int coilByteOffset = 0;
                         // Coils are packed LSB first, and an address missing from the map reads as
                         // 0. The current byte is stored after every bit, so a partly filled last
                         // byte is still written out.
@@ -93,12 +93,12 @@ namespace Communicator.Model.Io
                             // Only the low byte of the stored word is shifted in. A stored 1 sets
                             // the bit.
                             imgBuf = (byte)(imgBuf | ((byte)data << shiftNum));
-                            sendadu[pduOffset + 2 + offseti] = imgBuf;
+                            sendadu[pduOffset + 2 + coilByteOffset] = imgBuf;
                             if (++shiftNum >= 8)
                             {
                                 imgBuf = 0;
                                 shiftNum = 0;
-                                offseti++;
+                                coilByteOffset++;
                             }
                         }
                         break;
@@ -107,12 +107,12 @@ namespace Communicator.Model.Io
                         head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
                         // Discrete inputs come from the same map as coils, so FORCE_SINGLE_COIL
                         // changes what is read here.
-                        num1 = (byte)((head.Num / 8) + (((head.Num % 8) == 0) ? 0 : 1));
+                        byteNum = (byte)((head.Num / 8) + (((head.Num % 8) == 0) ? 0 : 1));
                         calcLength = new ResReadInputSts(head).ExpPduLength;
-                        sendadu[pduOffset + 1] = num1;
+                        sendadu[pduOffset + 1] = byteNum;
                         imgBuf = 0;
                         shiftNum = 0;
-                        int offsetii = 0;
+                        int inputByteOffset = 0;
                         for (int i = 0; i < head.Num; i++)
                         {
                             ushort data;
@@ -121,12 +121,12 @@ namespace Communicator.Model.Io
                             else
                                 data = 0;
                             imgBuf = (byte)(imgBuf | ((byte)data << shiftNum));
-                            sendadu[pduOffset + 2 + offsetii] = imgBuf;
+                            sendadu[pduOffset + 2 + inputByteOffset] = imgBuf;
                             if (++shiftNum >= 8)
                             {
                                 imgBuf = 0;
                                 shiftNum = 0;
-                                offsetii++;
+                                inputByteOffset++;
                             }
                         }
                         break;
@@ -134,9 +134,9 @@ namespace Communicator.Model.Io
                     case FunctionCode.READ_HOLD_REG:
                         head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
                         // Two bytes per register: 3 registers give a byte count of 6.
-                        num1 = (byte)(head.Num * 2);
+                        byteNum = (byte)(head.Num * 2);
                         calcLength = new ResReadHoldReg(head).ExpPduLength;
-                        sendadu[pduOffset + 1] = num1;
+                        sendadu[pduOffset + 1] = byteNum;
                         for (int i = 0; i < head.Num; i++)
                         {
                             ushort data;
@@ -153,9 +153,9 @@ namespace Communicator.Model.Io
 
                     case FunctionCode.READ_INPUT_REG:
                         head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
-                        num1 = (byte)(head.Num * 2);
+                        byteNum = (byte)(head.Num * 2);
                         calcLength = new ResReadInputReg(head).ExpPduLength;
-                        sendadu[pduOffset + 1] = num1;
+                        sendadu[pduOffset + 1] = byteNum;
                         for (int i = 0; i < head.Num; i++)
                         {
                             ushort data;
@@ -197,7 +197,7 @@ namespace Communicator.Model.Io
                     case FunctionCode.FORCE_MULTI_COIL:
                         {
                             head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
-                            num1 = rcvadu[pduOffset + 5];
+                            byteNum = rcvadu[pduOffset + 5];
                             calcLength = new ResForceMultiCoil(head).ExpPduLength;
                             sendadu[pduOffset + 3] = head.Num.h();
                             sendadu[pduOffset + 3 + 1] = head.Num.l();

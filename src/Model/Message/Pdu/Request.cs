@@ -60,12 +60,12 @@ namespace Communicator.Model.Message.Pdu
     /// </summary>
     public class ReqReadCoilSts<TParent> : ReqReadCoilSts
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqReadCoilSts(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -76,12 +76,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqReadInputSts<TParent> : ReqReadInputSts
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqReadInputSts(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -92,12 +92,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqReadHoldReg<TParent> : ReqReadHoldReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqReadHoldReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -108,12 +108,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqReadInputReg<TParent> : ReqReadInputReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqReadInputReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
 
         }
     }
@@ -150,12 +150,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqForceSingleCoil<TParent> : ReqForceSingleCoil
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqForceSingleCoil(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -181,11 +181,11 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqPresetSingleReg<TParent> : ReqPresetSingleReg
     {
-        protected TParent _that;
+        protected TParent _parent;
         public ReqPresetSingleReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
 
 
@@ -224,11 +224,11 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqDiagnostics<TParent> : ReqDiagnostics
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqDiagnostics(TParent parent)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -282,12 +282,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqForceMultiCoil<TParent> : ReqForceMultiCoil
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqForceMultiCoil(TParent parent, Reg reg) 
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -330,12 +330,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ReqPresetMultiReg<TParent> : ReqPresetMultiReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ReqPresetMultiReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 }

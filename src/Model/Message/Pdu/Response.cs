@@ -278,12 +278,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResReadCoilSts<TParent> : ResReadCoilSts
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResReadCoilSts(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -295,12 +295,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResReadInputSts<TParent> : ResReadInputSts
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResReadInputSts(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -311,12 +311,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResReadHoldReg<TParent> : ResReadHoldReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResReadHoldReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -327,12 +327,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResReadInputReg<TParent> : ResReadInputReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResReadInputReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -378,11 +378,11 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResForceSingleCoil<TParent> : ResForceSingleCoil
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResForceSingleCoil(TParent parent)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -409,11 +409,11 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResPresetSingleReg<TParent> : ResPresetSingleReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResPresetSingleReg(TParent parent)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
     /// <summary>
@@ -447,11 +447,11 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResDiagnostics<TParent> : ResDiagnostics
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResDiagnostics(TParent parent)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -462,12 +462,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResForceMultiCoil<TParent> : ResForceMultiCoil
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResForceMultiCoil(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 
@@ -478,12 +478,12 @@ namespace Communicator.Model.Message.Pdu
     }
     public class ResPresetMultiReg<TParent> : ResPresetMultiReg
     {
-        protected TParent _that;
+        protected TParent _parent;
 
         public ResPresetMultiReg(TParent parent, Reg reg)
             : base(reg)
         {
-            _that = parent;
+            _parent = parent;
         }
     }
 }
