@@ -12,7 +12,7 @@ namespace Communicator.Util
         {
             var memInfo = e.GetType().GetField(e.ToString());
             var attribute = memInfo.GetCustomAttribute<T>();
-            return attribute ?? null;
+            return attribute;
         }
 
         public static T ToEnum<T>(this int value)

@@ -191,7 +191,7 @@ namespace Communicator.ViewModel
             get { return _inverseLogic.RgstText; }
             // This field holds a UiText rather than a UiIndex, and its request Param is passed as
             // IDataAccessor.
-            set { SetRgst(_inverseLogic, (IDataAccessor)_param.RcInvLogic_W.Request.Param, value, _param.RadixHex); }
+            set { SetRgst(_inverseLogic, _param.RcInvLogic_W.Request.Param, value, _param.RadixHex); }
         }
 
         /// <summary>

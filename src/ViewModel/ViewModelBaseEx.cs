@@ -104,7 +104,7 @@ namespace Communicator.ViewModel
             {
                 data.Clear();
             }
-            return ((IDataAccessor)data).ToRgstString(_param.RadixHex, ERRTEXT);
+            return data.ToRgstString(_param.RadixHex, ERRTEXT);
         }
         /// <summary>
         /// レジスタテキストを更新する (受信データを格納した後に使用するメソッド)
@@ -136,8 +136,8 @@ namespace Communicator.ViewModel
         {
             if (status == Status.ACK)
             {
-                ui.RgstText = ((IDataAccessor)data).ToRgstString(_param.RadixHex);
-                ui.ValueText = ((IDataAccessor)data).ToValueString();
+                ui.RgstText = data.ToRgstString(_param.RadixHex);
+                ui.ValueText = data.ToValueString();
                 ui.Enable = true;
             }
             else
@@ -160,8 +160,8 @@ namespace Communicator.ViewModel
             if (status == Status.ACK)
             {
                 data.Rgst = rdata[offset];
-                ui.RgstText = ((IDataAccessor)data).ToRgstString(_param.RadixHex);
-                ui.ValueText = ((IDataAccessor)data).ToValueString();
+                ui.RgstText = data.ToRgstString(_param.RadixHex);
+                ui.ValueText = data.ToValueString();
                 ui.Enable = true;
             }
             else
@@ -183,8 +183,8 @@ namespace Communicator.ViewModel
         {
             if (status == Status.ACK)
             {
-                ui.RgstText = ((IDataAccessor)data).ToRgstString(_param.RadixHex);
-                ui.ValueText = ((IDataAccessor)data).ToValueString();
+                ui.RgstText = data.ToRgstString(_param.RadixHex);
+                ui.ValueText = data.ToValueString();
                 ui.Enable = true;
             }
             else
@@ -209,8 +209,8 @@ namespace Communicator.ViewModel
             if (status == Status.ACK)
             {
                 param.Rgst = ((uint)data[offset]) << 16 | data[offset + 1];
-                ui.RgstText = ((IDataAccessor)param).ToRgstString(_param.RadixHex);
-                ui.ValueText = ((IDataAccessor)param).ToValueString();
+                ui.RgstText = param.ToRgstString(_param.RadixHex);
+                ui.ValueText = param.ToValueString();
                 ui.Enable = true;
             }
             else

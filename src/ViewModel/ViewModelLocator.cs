@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Reflection;
 
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using CommonServiceLocator;
 
@@ -27,7 +26,6 @@ namespace Communicator.ViewModel
             // settings when it is first resolved.
             SimpleIoc.Default.Register<Model.ICom, Model.Com>();
             SimpleIoc.Default.Register<Parameter.IParameter, Parameter.ParameterNova>();
-            if (ViewModelBase.IsInDesignModeStatic) { }
 
             SimpleIoc.Default.Register<CommunicationViewModel>();
             SimpleIoc.Default.Register<MonitoringViewModel>();

@@ -197,11 +197,9 @@ namespace Communicator.Model.Io
                     case FunctionCode.FORCE_MULTI_COIL:
                         {
                             head = new Reg(rcvadu.BigEndianWord(pduOffset + 1), rcvadu.BigEndianWord(pduOffset + 3));
-                            byteNum = rcvadu[pduOffset + 5];
                             calcLength = new ResForceMultiCoil(head).ExpPduLength;
                             sendadu[pduOffset + 3] = head.Num.h();
                             sendadu[pduOffset + 3 + 1] = head.Num.l();
-                            imgBuf = 0;
                             shiftNum = 0;
                             int coilOffset = 0;
                             // Coil bits start at pduOffset + 6, after the byte count at + 5. They
@@ -216,7 +214,6 @@ namespace Communicator.Model.Io
 
                                 if (++shiftNum >= 8)
                                 {
-                                    imgBuf = 0;
                                     shiftNum = 0;
                                     coilOffset++;
                                 }

@@ -16,7 +16,6 @@ namespace Communicator.Model.Message
             this.LfSend = 0;
             this.TransferId = 0;
             this.ProtocolId = 0;
-            this.LfSend = 0;
             this.SlaveAddr = 0;
 
             if (req != null)
