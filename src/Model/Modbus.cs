@@ -8,6 +8,7 @@ using System.Windows.Threading;
 
 using Communicator.Model.Io;
 using Communicator.Model.Message;
+using Communicator.Model.Message.Constants;
 using Communicator.Util;
 
 namespace Communicator.Model
@@ -473,7 +474,7 @@ namespace Communicator.Model
             {
                 // The 260-byte buffer holds the largest frame; the length check below stops
                 // further writes past it.
-                byte[] adu=new byte[260];
+                byte[] adu=new byte[AduTcp.ADU_SIZE];
                 while(this._status!=Status.DISCONNECTED)
                 {
                     ushort aduLength=0;
@@ -608,7 +609,7 @@ namespace Communicator.Model
                             }
                         }
 
-                        if(aduLength>=260)
+                        if(aduLength>=AduTcp.ADU_SIZE)
                         {
                             AllErrorEnd(Status.IO_ERROR,adu,aduLength);
                             ClearSendQueue();

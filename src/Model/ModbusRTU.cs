@@ -1,5 +1,6 @@
 using Communicator.Model.Io;
 using Communicator.Model.Message;
+using Communicator.Model.Message.Constants;
 using Communicator.Util;
 
 namespace Communicator.Model
@@ -34,6 +35,6 @@ namespace Communicator.Model
             return new MessageRtuAdu(req,res);
         }
 
-        protected override int ExpAduLengthMin => 5;
+        protected override int ExpAduLengthMin => AduRtu.ADU_LENGTH_NACK;
     }
 }

@@ -1,5 +1,6 @@
 using Communicator.Model.Io;
 using Communicator.Model.Message;
+using Communicator.Model.Message.Constants;
 
 namespace Communicator.Model
 {
@@ -36,6 +37,6 @@ namespace Communicator.Model
             return retMessage;
         }
 
-        protected override int ExpAduLengthMin => 9;
+        protected override int ExpAduLengthMin => AduTcp.ADU_LENGTH_NACK;
     }
 }

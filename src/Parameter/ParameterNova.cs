@@ -1736,7 +1736,7 @@ namespace Communicator.Parameter
             /// <summary>
             /// Index range 0..15, the same bound as RISETIME_INDEX_MAX.
             /// </summary>
-            public Value.UIndex16Fmt RiseTime { get; } = new Value.UIndex16Fmt(0, 15);
+            public Value.UIndex16Fmt RiseTime { get; } = new Value.UIndex16Fmt(0, RISETIME_INDEX_MAX);
             public ReqWriteSingleReg_RiseTime(ParameterNova parent, Reg reg) : base(parent, reg) { }
             public override byte[] Serialize()
             {

@@ -144,7 +144,7 @@ namespace Communicator.Parameter
                 {
                     // A missing register or coefficient leaves the value null, and Value then
                     // reads 0.0.
-                    _value = QFmt.CalQint16ToValue( (Int16)_rgst.Value, this._qData.Qnum, this._qData.CoefA / this.Scale, this._qData.CoefB, 0 );
+                    _value = QFmt.CalQint16ToValue( (Int16)_rgst.Value, this._qData.Qnum, this._qData.CoefA / this.Scale, this._qData.CoefB, ROUND_VALUE );
                 }
                 else
                 {

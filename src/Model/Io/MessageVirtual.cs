@@ -24,7 +24,7 @@ namespace Communicator.Model.Io
         /// <summary>
         /// Each reply is built in place in this fixed buffer, so its size caps the longest reply.
         /// </summary>
-        protected byte[] _buffer = new byte[260];
+        protected byte[] _buffer = new byte[AduTcp.ADU_SIZE];
 
         public MessageVirtual(Dictionary<int, ushort> map)
         {
@@ -177,9 +177,9 @@ namespace Communicator.Model.Io
                         sendadu[pduOffset + 3] = dat.h();
                         sendadu[pduOffset + 3 +1] = dat.l();
                         if (_map.ContainsKey((int)head.Adr))
-                            _map[(int)head.Adr] = (dat == 0xff00) ? (ushort)1 : (ushort)0;
+                            _map[(int)head.Adr] = (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0;
                         else
-                            _map.Add((int)head.Adr, (dat == 0xff00) ? (ushort)1 : (ushort)0);
+                            _map.Add((int)head.Adr, (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0);
                         break;
 
                     case FunctionCode.PRESET_SIGNLE_REG:

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Communicator.Model.Message.Constants;
 using Communicator.Util;
 
 namespace Communicator.Model.Io
@@ -13,7 +14,7 @@ namespace Communicator.Model.Io
             // The PDU follows the seven header bytes. These are echoed from the request, but for
             // the length field, which counts the unit byte and the reply PDU; no checksum is
             // appended.
-            _length = SetPduBuff( pduOffset: 7, rcvadu: rcvadu, sendadu: _buffer) + 7;
+            _length = SetPduBuff( pduOffset: AduTcp.HEADER_LENGTH, rcvadu: rcvadu, sendadu: _buffer) + AduTcp.HEADER_LENGTH;
             _index = 0;
             _buffer[0] = rcvadu[0];
             _buffer[1] = rcvadu[1];

@@ -26,14 +26,14 @@ namespace Communicator.Model.Message
                     if(CheckHeader(adu) || _req==null)
                     {
                         // Offset 1 skips the address byte to reach the PDU.
-                        Status statusRp=_res.Check(1,adu);
+                        Status statusRp=_res.Check(Constants.AduRtu.HEADER_LENGTH,adu);
                         if(statusCl==statusRp)
                         {
                             StopTimer();
                             StoreAduBuffer(adu,length);
                             if(CalcCrc(adu,length))
                             {
-                                SetStatus(_res.Parse(1,adu));
+                                SetStatus(_res.Parse(Constants.AduRtu.HEADER_LENGTH,adu));
                             }else
                             {
                                 SetStatus(Status.CRC_ERROR);
@@ -49,8 +49,8 @@ namespace Communicator.Model.Message
         {
             // Covers everything except the trailing two CRC bytes, which are sent low byte first.
             // For a 5-byte frame, bytes 0 to 2 are summed and bytes 3 and 4 are compared.
-            ushort c=Crc.Calc(adu,0,(ushort)(length-2));
-            if(adu[length-2]==c.l() && adu[length-1]==c.h())
+            ushort c=Crc.Calc(adu,0,(ushort)(length-RTU_CRC_LENGTH));
+            if(adu[length-RTU_CRC_LENGTH]==c.l() && adu[length-1]==c.h())
             {
                 return true;
             }
@@ -65,17 +65,17 @@ namespace Communicator.Model.Message
         private int ExpAduLengthNack()
         {
             // Address, function, exception code and a 2-byte CRC add up to 5 bytes.
-            return 1+1+1+2;
+            return Constants.AduRtu.ADU_LENGTH_NACK;
         }
 
         private int ExpAduLengthAck()
         {
-            var retLength=1+this._res.ExpPduLength+2;
+            var retLength=Constants.AduRtu.HEADER_LENGTH+this._res.ExpPduLength+RTU_CRC_LENGTH;
             if(!DefaultValue.VIEW_TX_NOCHECK.Bool)
             {
                 // A frame longer than 256 bytes throws from the constructor unless the TX_NOCHECK
                 // setting is on.
-                if(retLength>256)
+                if(retLength>Constants.AduRtu.ADU_SIZE)
                 {
                     throw new ArgumentOutOfRangeException();
                 }

@@ -28,9 +28,9 @@ namespace Communicator.Model.Message
         {
             byte[] pdu = _req.Serialize();
 
-            byte[] adu = new byte[1 + pdu.Length + RTU_CRC_LENGTH];
+            byte[] adu = new byte[Constants.AduRtu.HEADER_LENGTH + pdu.Length + RTU_CRC_LENGTH];
 
-            Array.Copy(pdu, 0, adu, 1, pdu.Length);
+            Array.Copy(pdu, 0, adu, Constants.AduRtu.HEADER_LENGTH, pdu.Length);
 
             adu[0] = slaveAddr;
 

@@ -57,7 +57,7 @@ namespace Communicator.Model.Message
         private int ExpAduLengthNack()
         {
             // An exception reply is header plus function byte plus error code.
-            return MBAP_LENGTH + 1 + 1;
+            return Constants.AduTcp.ADU_LENGTH_NACK;
         }
         private int ExpAduLengthAck()
         {
@@ -65,7 +65,7 @@ namespace Communicator.Model.Message
 
             // Caps the expected reply at 260 bytes; a larger expected PDU throws here, in the
             // constructor.
-            if (length > 260)
+            if (length > Constants.AduTcp.ADU_SIZE)
             {
                 throw new ArgumentOutOfRangeException();
             }

@@ -136,13 +136,13 @@ namespace Communicator.Model.Message.Pdu
             // On is sent as 0xFF00 and off as 0x0000.
             if (Bit == true)
             {
-                pdu[3] = ((UInt16)0xff00).h();
-                pdu[4] = ((UInt16)0xff00).l();
+                pdu[3] = PduConst.SINGLE_ON.h();
+                pdu[4] = PduConst.SINGLE_ON.l();
             }
             else
             {
-                pdu[3] = ((UInt16)0x0000).h();
-                pdu[4] = ((UInt16)0x0000).l();
+                pdu[3] = PduConst.SINGLE_OFF.h();
+                pdu[4] = PduConst.SINGLE_OFF.l();
             }
 
             return pdu;

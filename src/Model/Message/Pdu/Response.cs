@@ -41,7 +41,7 @@ namespace Communicator.Model.Message.Pdu
             // stays BUSY.
             if (_expFc == null)
             {
-                if ((fc & 0x80) != 0x00)
+                if ((fc & PduConst.FC_MASK) != 0x00)
                 {
                     result = Status.NACK;
                 }
@@ -53,9 +53,9 @@ namespace Communicator.Model.Message.Pdu
             else
             {
                 // Masks off bit 7 so the exception form of the expected function also matches.
-                if ((byte)_expFc.Value == (fc & ~0x80))
+                if ((byte)_expFc.Value == (fc & ~PduConst.FC_MASK))
                 {
-                    result = (fc & 0x80) == 0 ? Status.ACK : Status.NACK;
+                    result = (fc & PduConst.FC_MASK) == 0 ? Status.ACK : Status.NACK;
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace Communicator.Model.Message.Pdu
         {
             var fc = adu[pduOffset];
 
-            Status status = (fc & 0x80) == 0 ? Status.ACK : Status.NACK;
+            Status status = (fc & PduConst.FC_MASK) == 0 ? Status.ACK : Status.NACK;
 
             Fc = fc;
 
@@ -359,11 +359,11 @@ namespace Communicator.Model.Message.Pdu
 
                 switch (bit)
                 {
-                    case 0x0000:
+                    case PduConst.SINGLE_OFF:
                         Addr = addr;
                         Bit = false;
                         break;
-                    case 0xff00:
+                    case PduConst.SINGLE_ON:
                         Addr = addr;
                         Bit = true;
                         break;
