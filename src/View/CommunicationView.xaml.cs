@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight.Command;
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,12 +50,12 @@ namespace Communicator.View
             // without error.
             switch (msg.Notification)
             {
-                case "ShowDialogComConfigView":
+                case MessengerId.SHOW_DLG_COMCOMFIG:
                     // A fresh dialog per request; ShowDialog blocks here until it closes.
                     DialogComConfigView dlgComConfig = new DialogComConfigView();
                     dlgComConfig.ShowDialog();
                     break;
-                case "ShowDialogCommandLogView":
+                case MessengerId.TOGGLE_DLG_CMDLOG:
                     // The same message toggles visibility, so sending it twice returns the window
                     // to its previous state.
                     if (_dlgCommandLog.IsVisible)
@@ -66,7 +67,7 @@ namespace Communicator.View
                         _dlgCommandLog.Show();
                     }
                     break;
-                case "HideDialogCommandLogView":
+                case MessengerId.HIDE_DLG_CMDLOG:
                     _dlgCommandLog.Hide();
                     break;
             }

@@ -1,3 +1,4 @@
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,17 +58,17 @@ namespace Communicator.View
 
             switch (msg.Notification)
             {
-                case "AutoSlaveIdExec":
+                case MessengerId.AUTOSLAVEID_EXEC:
                     _running = true;
                     break;
-                case "AutoSlaveIdFinish":
+                case MessengerId.AUTOSLAVEID_FINISH:
                     _running = false;
                     break;
-                case "AutoSlaveIdClose":
+                case MessengerId.AUTOSLAVEID_CLOSE:
                     _closeRequest = true;
                     this.Close();
                     break;
-                case "AutoSlaveIdHide":
+                case MessengerId.AUTOSLAVEID_HIDE:
                     // Goes through Window_Closing without setting the close flag, so this ends as
                     // a hide unless a run is active.
                     this.Close();
@@ -93,7 +94,7 @@ namespace Communicator.View
                     this.Visibility = System.Windows.Visibility.Hidden;
                     // Tells listeners the dialog was hidden, sent only when the hide actually
                     // happened.
-                    Messenger.Default.Send(new NotificationMessage("AutoSlaveIdHidden"));
+                    Messenger.Default.Send(new NotificationMessage(MessengerId.AUTOSLAVEID_HIDDEN));
                 }
                 e.Cancel = true;
             }

@@ -1,3 +1,4 @@
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -44,7 +45,7 @@ namespace Communicator.View
             {
                 // The string is spelled this way on purpose of matching; the sender must use the
                 // identical spelling.
-                case "ColseDialogComConfigView":
+                case MessengerId.CLOSE_DLG_COMCOMFIG:
                     this.Close();
                     break;
             }

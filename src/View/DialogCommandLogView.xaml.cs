@@ -1,3 +1,4 @@
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,12 +50,12 @@ namespace Communicator.View
 
             switch (msg.Notification)
             {
-                case "CloseDialogCommandLogView":
+                case MessengerId.CLOSE_DLG_CMDLOG:
                     // The flag must be set before Close, or Window_Closing would cancel the close.
                     _closeRequest = true;
                     this.Close();
                     break;
-                case "ScrollListDialogCommandLogView":
+                case MessengerId.SCROLL_BUTTOM_LIST_CMDLOG:
                     // リストの最終要素が見えるようにスクロールする
                     if (ComLogListView.Items.Count > 0)
                     {
@@ -63,14 +64,14 @@ namespace Communicator.View
                         this.ComLogListView.ScrollIntoView(lastItem);
                     }
                     break;
-                case "ShowDialogCommandLogFileError":
+                case MessengerId.SHOW_DLG_COMLOG_FILE_ERROR:
                     DialogNoticeView dlgNoticeFileError = new DialogNoticeView(Properties.Resources.String_Message_FILEERR, Properties.Resources.String_Message_FILEERR);
                     // Owned by this log window so the notice stays above it rather than the main
                     // window.
                     dlgNoticeFileError.Owner = Window.GetWindow(this);
                     dlgNoticeFileError.ShowDialog();
                     break;
-                case "ShowDialogCommandLogCopyError":
+                case MessengerId.SHOW_DLG_COMLOG_COPY_ERROR:
                     DialogNoticeView dlgNoticeCopyError = new DialogNoticeView(Properties.Resources.String_Message_COPYERR, Properties.Resources.String_Message_COPYERR);
                     dlgNoticeCopyError.Owner = Window.GetWindow(this);
                     dlgNoticeCopyError.ShowDialog();

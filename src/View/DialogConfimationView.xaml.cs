@@ -1,3 +1,4 @@
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,7 +44,7 @@ namespace Communicator.View
 
             switch (msg.Notification)
             {
-                case "ComfimationOk":
+                case MessengerId.CONFIMATION_OK:
                     // Only the active instance reacts, since every open confirmation dialog
                     // receives the same broadcast; setting DialogResult also closes the dialog.
                     if (IsActive)
@@ -51,7 +52,7 @@ namespace Communicator.View
                         DialogResult = true;
                     }
                     break;
-                case "ComfimationCancel":
+                case MessengerId.CONFIMATION_CANCEL:
                     if (IsActive)
                     {
                         // Setting DialogResult to false closes the dialog and makes ShowDialog

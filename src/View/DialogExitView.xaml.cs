@@ -1,3 +1,4 @@
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -40,7 +41,7 @@ namespace Communicator.View
 
             switch (msg.Notification)
             {
-                case "WindowExit":
+                case MessengerId.WINDOW_EXIT:
                     // Only the active dialog sets its result, as all registered instances receive
                     // the message.
                     if (IsActive)
@@ -50,7 +51,7 @@ namespace Communicator.View
                     // MessengerをUnregister
                     Messenger.Default.Unregister<NotificationMessage>(this, OnNotificationMessage);
                     break;
-                case "WindowExitCancel":
+                case MessengerId.WINDOW_EXIT_CANCEL:
                     if (IsActive)
                     {
                         // Setting DialogResult to false closes the dialog and makes ShowDialog

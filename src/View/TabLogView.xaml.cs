@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight.Command;
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -36,14 +37,14 @@ namespace Communicator.View
             switch (msg.Notification)
             {
                 // The message names use the spelling "Alerm"; senders must match it exactly.
-                case "ShowDialogAlermLogFileError":
+                case MessengerId.SHOW_DLG_ALERMLOG_FILE_ERROR:
                     DialogNoticeView dlgNoticeFileError = new DialogNoticeView(Properties.Resources.String_Message_FILEERR, Properties.Resources.String_Message_FILEERR);
                     // Owner is taken from the window hosting this page, so the notice stays above
                     // that window.
                     dlgNoticeFileError.Owner = Window.GetWindow(this);
                     dlgNoticeFileError.ShowDialog();
                     break;
-                case "ShowDialogAlermLogCopyError":
+                case MessengerId.SHOW_DLG_ALERMLOG_COPY_ERROR:
                     DialogNoticeView dlgNoticeCopyError = new DialogNoticeView(Properties.Resources.String_Message_COPYERR, Properties.Resources.String_Message_COPYERR);
                     dlgNoticeCopyError.Owner = Window.GetWindow(this);
                     dlgNoticeCopyError.ShowDialog();

@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight.Command;
+using Communicator.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -45,13 +46,13 @@ namespace Communicator.View
 
             switch (msg.Notification)
             {
-                case "ComDefaultShow":
+                case MessengerId.COMDEFAULT_SHOW:
                     // Reusing the hidden instance keeps its state between openings; ShowDialog
                     // blocks until it is hidden or closed.
                     if (_comDefaultView == null) _comDefaultView = new DialogComDefaultView(Properties.Resources.String_Util_ComDefault);
                     _comDefaultView.ShowDialog();
                     break;
-                case "AutoSlaveIdShow":
+                case MessengerId.AUTOSLAVEID_SHOW:
                     // Reusing the hidden instance keeps its state between openings; ShowDialog
                     // blocks until it is hidden or closed.
                     if (_autoSlaveIdView == null) _autoSlaveIdView = new DialogAutoSlaveIdView(Properties.Resources.String_Util_AutoSlaveAddr);

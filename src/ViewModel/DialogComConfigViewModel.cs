@@ -98,7 +98,7 @@ namespace Communicator.ViewModel
                     _com.ConfigSerial.StopBits = config.StopBits;
                     // The dialog closes only when every assignment above succeeds; any exception
                     // leaves it open.
-                    Messenger.Default.Send(new NotificationMessage("ColseDialogComConfigView"));
+                    Messenger.Default.Send(new NotificationMessage(MessengerId.CLOSE_DLG_COMCOMFIG));
                 }
                 catch
                 {
@@ -109,7 +109,7 @@ namespace Communicator.ViewModel
             {
                 // Cancel closes without writing anything; the edits are discarded at the next
                 // reload.
-                Messenger.Default.Send(new NotificationMessage("ColseDialogComConfigView"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.CLOSE_DLG_COMCOMFIG));
             }
             );
         }

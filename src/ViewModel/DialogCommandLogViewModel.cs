@@ -131,7 +131,7 @@ namespace Communicator.ViewModel
                 // count taken at call time.
                 if (!await ViewModelUtil.WriteClipBoard(ComlogList.Count, MakeItemStr))
                 {
-                    Messenger.Default.Send(new NotificationMessage("ShowDialogCommandLogCopyError"));
+                    Messenger.Default.Send(new NotificationMessage(MessengerId.SHOW_DLG_COMLOG_COPY_ERROR));
                 }
             }
             );
@@ -149,7 +149,7 @@ namespace Communicator.ViewModel
                 {
                     if (!await ViewModelUtil.WriteFile(dialog.FileName, ComlogList.Count, MakeItemStr))
                     {
-                        Messenger.Default.Send(new NotificationMessage("ShowDialogCommandLogFileError"));
+                        Messenger.Default.Send(new NotificationMessage(MessengerId.SHOW_DLG_COMLOG_FILE_ERROR));
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace Communicator.ViewModel
             {
                 // The dialog is hidden, not closed, so the log keeps filling while it is not
                 // shown.
-                Messenger.Default.Send(new NotificationMessage("HideDialogCommandLogView"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.HIDE_DLG_CMDLOG));
             }
             );
         }
@@ -221,7 +221,7 @@ namespace Communicator.ViewModel
             if ((_logLineNum != 0) && (ComlogList.Count > _logLineNum)) ComlogList.RemoveAt(0);
 
             // テキストエリア最終行表示
-            if (_autoScrollIsChecked) Messenger.Default.Send(new NotificationMessage("ScrollListDialogCommandLogView"));
+            if (_autoScrollIsChecked) Messenger.Default.Send(new NotificationMessage(MessengerId.SCROLL_BUTTOM_LIST_CMDLOG));
 
             // ステータスバー情報更新
             StatusText = message.Status.ToString();

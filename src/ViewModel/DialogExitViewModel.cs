@@ -20,12 +20,12 @@ namespace Communicator.ViewModel
             ExitCommand = new RelayCommand(() =>
             {
                 // Handled by the window to finish exiting.
-                Messenger.Default.Send(new NotificationMessage("WindowExit"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.WINDOW_EXIT));
             }
             );
             ExitCancelCommand = new RelayCommand(() =>
             {
-                Messenger.Default.Send(new NotificationMessage("WindowExitCancel"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.WINDOW_EXIT_CANCEL));
             }
             );
         }

@@ -182,7 +182,7 @@ namespace Communicator.ViewModel
 
                           if (!(await ViewModelUtil.WriteClipBoard(outlines)))
                           {
-                              Messenger.Default.Send(new NotificationMessage("ShowDialogAlermLogCopyError"));
+                              Messenger.Default.Send(new NotificationMessage(MessengerId.SHOW_DLG_ALERMLOG_COPY_ERROR));
                           }
                 }
             );
@@ -211,7 +211,7 @@ namespace Communicator.ViewModel
 
                               if (!(await ViewModelUtil.WriteFile(dlg.FileName, outlines)))
                               {
-                                  Messenger.Default.Send(new NotificationMessage("ShowDialogAlermLogFileError"));
+                                  Messenger.Default.Send(new NotificationMessage(MessengerId.SHOW_DLG_ALERMLOG_FILE_ERROR));
                               }
                           }
                       }

@@ -377,13 +377,13 @@ namespace Communicator.ViewModel
             {
                 // Opening the dialog is left to whichever view handles this notification text; the
                 // string must match the receiver's.
-                Messenger.Default.Send(new NotificationMessage("ComDefaultShow"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.COMDEFAULT_SHOW));
             });
             // 局番自動割当ダイアログを表示
             AutoSlaveAdrCommand = new RelayCommand(() =>
             {
                 // The notification text must match the receiver's string exactly.
-                Messenger.Default.Send(new NotificationMessage("AutoSlaveIdShow"));
+                Messenger.Default.Send(new NotificationMessage(MessengerId.AUTOSLAVEID_SHOW));
             });
 
             // リセットファクトリ（工場出荷時に戻す）
@@ -530,8 +530,8 @@ namespace Communicator.ViewModel
         /// </summary>
         public static void Closed()
         {
-            Messenger.Default.Send(new NotificationMessage("ComDefaultClose"));
-            Messenger.Default.Send(new NotificationMessage("AutoSlaveIdClose"));
+            Messenger.Default.Send(new NotificationMessage(MessengerId.COMDEFAULT_CLOSE));
+            Messenger.Default.Send(new NotificationMessage(MessengerId.AUTOSLAVEID_CLOSE));
         }
     }
 }
