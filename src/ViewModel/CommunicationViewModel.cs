@@ -307,7 +307,7 @@ namespace Communicator.ViewModel
 		{
 			// Fills addresses 0 to 247, which is 248 entries, so any index maps straight to a byte
 			// address.
-			for (int i = 0; i <= 247; i++)
+			for (int i = 0; i <= ParameterNova.SLAVEADDR_MAX; i++)
 			{
 				SlaveIdComboBox.Add(i.ToString());
 			}

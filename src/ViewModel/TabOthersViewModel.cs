@@ -295,25 +295,25 @@ namespace Communicator.ViewModel
             UnitText = _param.RadixHex ? Properties.Resources.String_Unit_Hex : Properties.Resources.String_Unit_Dec;
 
             // Addresses run 1 to 247, so item index i holds address i + 1.
-            for (byte i = 1; i <= 247; i++)
+            for (byte i = ParameterNova.SLAVEAADR_MIN; i <= ParameterNova.SLAVEADDR_MAX; i++)
             {
                 string str = i.ToString();
                 SlaveAddrComboBox.Add(str);
             }
             // Starts at 2 to match the + 2 offset in StartAdrSelectedIndex; keep the two in step.
-            for (byte i = 2; i <= 247; i++)
+            for (byte i = ParameterNova.AUTOSLAVEAADR_MIN; i <= ParameterNova.SLAVEADDR_MAX; i++)
             {
                 StartAdrComboBox.Add(i.ToString());
             }
             // At most 246 devices fit from start address 2 up to 247, matching the + 1 offset in
             // DeviceNumSelectedIndex.
-            for (int i = 1; i <= 246; i++)
+            for (int i = 1; i <= ParameterNova.AUTOSLAVEAADR_DEVICENUM_MAX; i++)
             {
                 string str = i.ToString();
                 DeviceNumComboBox.Add(str);
             }
             // Response delay choices 0 to 99, so the index equals the value shown.
-            for (ushort i = 0; i <= 99; i++)
+            for (ushort i = ParameterNova.RES_DELAY_MIN; i <= ParameterNova.RES_DELAY_MAX; i++)
             {
                 ResDelayComboBox.Add(i.ToString());
             }

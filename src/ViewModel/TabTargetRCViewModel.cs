@@ -333,14 +333,14 @@ namespace Communicator.ViewModel
             UnitText = _param.RadixHex ? Resources.String_Unit_Hex : Resources.String_Unit_Dec;
             // Builds 16 entries, "0" to "15", for each of the four slew-rate combo boxes. List
             // position i shows the text i.
-            for (int i = 0; i <= 15; i++) {
+            for (int i = 0; i <= ParameterNova.RISETIME_INDEX_MAX; i++) {
                 TargetVoRiseTimeComboBox.Add(i.ToString());
                 TargetIoRiseTimeComboBox.Add(i.ToString());
                 TargetVoChangeResponseComboBox.Add(i.ToString());
                 TargetIoChangeResponseComboBox.Add(i.ToString());
             }
             // Builds 101 entries, "0" to "100", for the debounce count combo box.
-            for (int i = 0; i <= 100; i++) {
+            for (int i = 0; i <= ParameterNova.CHATTER_MAX_MS; i++) {
                 ChatteringCountComboBox.Add(i.ToString());
             }
 
