@@ -561,13 +561,13 @@ namespace Communicator.ViewModel
         {
             // The state is captured before clearing, because the pause below is only needed when a
             // poll loop may still be running.
-            bool ret = PollingModeIsChecked;
+            bool wasPolling = PollingModeIsChecked;
 
             PollingModeIsChecked = false;   // 内部処理タスクはここでは完了を待たない。（thread.sleep(200)）
             Update_PollingModeChangeIsEnable();
 
             // こっちを実施したほうが安全なのでやる
-            if (ret)    // ポーリンングを停止←Bugの温床んためのsleep、安全側に打つなら必須
+            if (wasPolling)    // ポーリンングを停止←Bugの温床んためのsleep、安全側に打つなら必須
             {
                  Thread.Sleep(200);
             }
