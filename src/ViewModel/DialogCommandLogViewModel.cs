@@ -198,7 +198,7 @@ namespace Communicator.ViewModel
             string start = message.Time.Start.ToString();
             // The duration is End minus Start, formatted with the default ToString of the
             // difference.
-            string elipse = ((message.Time.End) - (message.Time.Start)).ToString();
+            string duration = ((message.Time.End) - (message.Time.Start)).ToString();
             string status = message.Status.ToString();
 
             // A null send frame gives an empty string; e.g. bytes 01 03 become "01-03" from
@@ -211,7 +211,7 @@ namespace Communicator.ViewModel
             ComlogList.Add(new ComlogItem
             {
                 Time = start,
-                Duration = elipse,
+                Duration = duration,
                 Status = status,
                 Send = TxText,
                 Receive = RxText
