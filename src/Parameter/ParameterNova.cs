@@ -473,7 +473,7 @@ namespace Communicator.Parameter
         /// <summary>
         /// Temperature as a signed fixed-point value. The arguments are passed to SQ16Fmt as shown.
         /// </summary>
-        private Value.SQ16Fmt _ta = new Value.SQ16Fmt((ushort)4, 1.0, 0.0);
+        private Value.SQ16Fmt _ta = new Value.SQ16Fmt(4, 1.0, 0.0);
         private Value.UInt32Fmt _outputTime = new Value.UInt32Fmt();
         private Value.UInt32Fmt _activeTime = new Value.UInt32Fmt();
         private Value.UInt16Fmt _capLifeTime = new Value.UInt16Fmt();

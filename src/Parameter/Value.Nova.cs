@@ -136,7 +136,7 @@ namespace Communicator.Parameter
             {
                 _scale = scale;
                 // The Q number is fixed at 0 here, so only rated/scale and coefB apply.
-                _qData = new QData((ushort)0, rated, coefB );
+                _qData = new QData(0, rated, coefB );
             }
             private void UpdateValue()
             {

@@ -1356,7 +1356,7 @@ namespace Communicator.Parameter
             {
                 if (ValueValid)
                 {
-                    return (Int32)Value;
+                    return Value;
                 }
                 return -1;
             }

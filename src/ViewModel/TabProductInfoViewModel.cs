@@ -17,20 +17,20 @@ namespace Communicator.ViewModel
         /// <summary>
         /// Each array holds one hex string per register, sized from the register count.
         /// </summary>
-        public string[] ScratchPad1RgstText { get; set; } = new string[(int)Reg.SCRATCH_PAD1.Num];
+        public string[] ScratchPad1RgstText { get; set; } = new string[Reg.SCRATCH_PAD1.Num];
         private string _scratchPad1Text = "";
         /// <summary>
         /// Two ASCII characters fit in one 16-bit register, so the character limit is twice the
         /// register count.
         /// </summary>
-        private readonly int TEXTLENGTH = (int)Reg.SCRATCH_PAD1.Num * 2;
-        public string[] ScratchPad2RgstText { get; set; } = new string[(int)Reg.SCRATCH_PAD2.Num];
+        private readonly int TEXTLENGTH = Reg.SCRATCH_PAD1.Num * 2;
+        public string[] ScratchPad2RgstText { get; set; } = new string[Reg.SCRATCH_PAD2.Num];
         private string _scratchPad2Text = "";
-        public string[] ModelNameRgstText { get; set; } = new string[(int)Reg.MODEL_NAME.Num];
+        public string[] ModelNameRgstText { get; set; } = new string[Reg.MODEL_NAME.Num];
         private string _modelNameText = "";
-        public string[] LotRgstText { get; set; } = new string[(int)Reg.LOT.Num];
+        public string[] LotRgstText { get; set; } = new string[Reg.LOT.Num];
         private string _lotText = "";
-        public string[] SerialRgstText { get; set; } = new string[(int)Reg.SERIAL.Num];
+        public string[] SerialRgstText { get; set; } = new string[Reg.SERIAL.Num];
         private string _serialText = "";
         /// <summary>
         /// Both firmware registers are shown as hex next to the decoded version string.
@@ -49,7 +49,7 @@ namespace Communicator.ViewModel
             if (text.Length <= TEXTLENGTH)
             {
                 int j = 0;
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD1.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD1.Num; i++)
                 {
                     if ((j + 1) < text.Length)
                     {
@@ -63,7 +63,7 @@ namespace Communicator.ViewModel
                     {
                         // With an odd length, the last character sits alone in the high byte and
                         // the low byte is padded with 0, which reads back as the end of the text.
-                        rgst[i] = (ushort)(((byte)text[j] << 8) | (byte)0);
+                        rgst[i] = (ushort)(((byte)text[j] << 8) | 0);
 
                     }
                     else
@@ -79,7 +79,7 @@ namespace Communicator.ViewModel
             }
             else
             {
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD1.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD1.Num; i++)
                 {
                     rgst[i] = 0;
                     rgstText[i] = ERRTEXT;
@@ -296,7 +296,7 @@ namespace Communicator.ViewModel
                 bool endText = false;
                 _modelNameText = "";
                 var inp = _param.ModelName_R.Response.Data;
-                for (int i = 0; i < (int)Reg.MODEL_NAME.Num; i++)
+                for (int i = 0; i < Reg.MODEL_NAME.Num; i++)
                 {
                     // The hex cell shows the raw register even for bytes after the terminator,
                     // which the text leaves out.
@@ -310,7 +310,7 @@ namespace Communicator.ViewModel
             // (2) ACK異常時
             else
             {
-                for (int i = 0; i < (int)Reg.MODEL_NAME.Num; i++)
+                for (int i = 0; i < Reg.MODEL_NAME.Num; i++)
                 {
                     // On failure every hex cell and the text show ERRTEXT rather than stale data.
                     ModelNameRgstText[i] = ERRTEXT;
@@ -344,7 +344,7 @@ namespace Communicator.ViewModel
                 bool endText = false;
                 _lotText = "";
                 var inp = _param.Lot_R.Response.Data;
-                for (int i = 0; i < (int)Reg.LOT.Num; i++)
+                for (int i = 0; i < Reg.LOT.Num; i++)
                 {
                     LotRgstText[i] = inp[i].ToHexString();
                     SetChar(ref endText, ref _lotText, inp[i].h());
@@ -354,7 +354,7 @@ namespace Communicator.ViewModel
             // (2) ACK異常時
             else
             {
-                for (int i = 0; i < (int)Reg.LOT.Num; i++)
+                for (int i = 0; i < Reg.LOT.Num; i++)
                 {
                     LotRgstText[i] = ERRTEXT;
                 }
@@ -385,7 +385,7 @@ namespace Communicator.ViewModel
                 bool endText = false;
                 _serialText = "";
                 var inp = _param.Serial_R.Response.Data;
-                for (int i = 0; i < (int)Reg.SERIAL.Num; i++)
+                for (int i = 0; i < Reg.SERIAL.Num; i++)
                 {
                     SerialRgstText[i] = inp[i].ToHexString();
                     SetChar(ref endText, ref _serialText, inp[i].h());
@@ -395,7 +395,7 @@ namespace Communicator.ViewModel
             // (2) ACK異常時
             else
             {
-                for (int i = 0; i < (int)Reg.SERIAL.Num; i++)
+                for (int i = 0; i < Reg.SERIAL.Num; i++)
                 {
                     SerialRgstText[i] = ERRTEXT;
                 }
@@ -463,7 +463,7 @@ namespace Communicator.ViewModel
                 _scratchPad1Text = "";
                 var inp = _param.ScratchPad1_R.Response.Data;
                 bool endText = false;
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD1.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD1.Num; i++)
                 {
                     ScratchPad1RgstText[i] = inp[i].ToHexString();
                     _param.ScratchPad1_W.Request.Data[i] = inp[i];
@@ -477,7 +477,7 @@ namespace Communicator.ViewModel
             // (2) ACK異常時
             else
             {
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD1.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD1.Num; i++)
                 {
                     ScratchPad1RgstText[i] = ERRTEXT;
                 }
@@ -524,7 +524,7 @@ namespace Communicator.ViewModel
                 _scratchPad2Text = "";
                 var inp = _param.ScratchPad2_R.Response.Data;
                 bool endText = false;
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD2.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD2.Num; i++)
                 {
                     ScratchPad2RgstText[i] = inp[i].ToHexString();
                     _param.ScratchPad2_W.Request.Data[i] = inp[i];
@@ -536,7 +536,7 @@ namespace Communicator.ViewModel
             // (2) ACK異常時
             else
             {
-                for (int i = 0; i < (int)Reg.SCRATCH_PAD2.Num; i++)
+                for (int i = 0; i < Reg.SCRATCH_PAD2.Num; i++)
                 {
                     ScratchPad2RgstText[i] = ERRTEXT;
                 }

@@ -176,10 +176,10 @@ namespace Communicator.Model.Io
                         dat = rcvadu.BigEndianWord(pduOffset + 3);
                         sendadu[pduOffset + 3] = dat.h();
                         sendadu[pduOffset + 3 +1] = dat.l();
-                        if (_map.ContainsKey((int)head.Adr))
-                            _map[(int)head.Adr] = (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0;
+                        if (_map.ContainsKey(head.Adr))
+                            _map[head.Adr] = (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0;
                         else
-                            _map.Add((int)head.Adr, (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0);
+                            _map.Add(head.Adr, (dat == PduConst.SINGLE_ON) ? (ushort)1 : (ushort)0);
                         break;
 
                     case FunctionCode.PRESET_SIGNLE_REG:
@@ -188,10 +188,10 @@ namespace Communicator.Model.Io
                         dat = rcvadu.BigEndianWord(pduOffset + 3);
                         sendadu[pduOffset + 3] = dat.h();
                         sendadu[pduOffset + 3 + 1] = dat.l();
-                        if (_map.ContainsKey((int)head.Adr))
-                            _map[(int)head.Adr] = dat;
+                        if (_map.ContainsKey(head.Adr))
+                            _map[head.Adr] = dat;
                         else
-                            _map.Add((int)head.Adr, dat);
+                            _map.Add(head.Adr, dat);
                         break;
 
                     case FunctionCode.FORCE_MULTI_COIL:
