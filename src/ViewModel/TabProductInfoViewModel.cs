@@ -63,7 +63,7 @@ namespace Communicator.ViewModel
                     {
                         // With an odd length, the last character sits alone in the high byte and
                         // the low byte is padded with 0, which reads back as the end of the text.
-                        rgst[i] = (ushort)(((byte)text[j] << 8) | 0);
+                        rgst[i] = (ushort)((byte)text[j] << 8);
 
                     }
                     else
