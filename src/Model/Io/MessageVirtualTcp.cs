@@ -20,8 +20,9 @@ namespace Communicator.Model.Io
             _buffer[1] = rcvadu[1];
             _buffer[2] = rcvadu[2];
             _buffer[3] = rcvadu[3];
-            _buffer[4] = ((ushort)(_length - 6)).h();
-            _buffer[5] = ((ushort)(_length - 6)).l();
+            var lengthField = (ushort)(_length - 6);
+            _buffer[4] = lengthField.h();
+            _buffer[5] = lengthField.l();
             _buffer[6] = rcvadu[6];
             return _buffer;
         }
